@@ -1,0 +1,48 @@
+using System.Data;
+using BaseClient;
+
+namespace SettingLogic
+{
+    public class OparateBilltranset
+    {
+        #region 获取数据的方法
+        public DataSet RetrieveRow()
+        {
+
+            string strsql;
+
+            strsql = @"SELECT  isnull(dmdatadict.edesc,'') + isnull(dmdatadict.cdesc,'') as kindname , 
+                     billtranshelper.kindcode, 
+                      billtranshelper.colcode , isalterabl, billtranshelper.isused
+                     FROM billtranshelper INNER JOIN
+                     dmdatadict ON billtranshelper.colcode = dmdatadict.ecode ";
+
+
+            strsql = strsql + " WHERE dmdatadict.orgid  = " + BaseOp.Orgid.ToString();
+
+            strsql = strsql + " order by isalterabl desc,billtranshelper.kindcode asc";
+
+            DataSet returnset = new DataSet();
+
+            returnset = BaseOp.ReturnDataSet(strsql);
+
+            return returnset;
+        }
+        #endregion
+
+        #region 保存的方法
+        public int SaveData(DataSet Arg_Set)
+        {
+
+            //变量定义
+
+            int intret = 0;
+
+            return intret;
+
+        }
+        #endregion
+
+    }
+
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Data;
+namespace SettingLogic
+{
+   public class OparateRegCompute
+    {
+       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public DataTable RetrieveList(string arg_where)
+        {
+            string strSql = "select RegComputeID, RegCompute,state,orgcs.orgno,orgcs.orgname " +
+                "from RegCompute left join orgcs on RegCompute.orgid=orgcs.orgid where 1=1 " + arg_where + " order by RegComputeID";
+            return BaseClient.BaseOp.ReturnDataTable(strSql);
+
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public int SaveData(long arg_RegComputeD,string arg_vailid)
+        {
+            string strSql = "update RegCompute set state='"+(arg_vailid ?? "").Replace("'", "''")+"' where  RegComputeID = "+arg_RegComputeD  ;
+            int loretu = BaseClient.BaseOp.ExcSql(strSql);
+            return loretu;
+        }
+    }
+}
