@@ -85,7 +85,7 @@ namespace SettingLogic
         /// <param name="arg_Userid">用户标识</param>
         public void  DelUser(long arg_Userid)
         {
-            string SqlAdvice = "Delete From Operator Where Userid = " + arg_Userid.ToString();
+            string SqlAdvice = "Delete From UserProfile Where TableId = " + arg_Userid.ToString();
             BaseOp.ExcSql(SqlAdvice);
         }
         
@@ -179,7 +179,7 @@ namespace SettingLogic
         /// <returns>返回检索结果</returns>
         public System.Data.DataSet RetrieveList()
         {
-            string Where = "Select Cust_Code,Storage_No From User_whs ";
+            string Where = "Select TableId,Cust_Code,Storage_No From User_whs ";
             Where += ("Where UserSecret = \'\'");
             return BaseOp.ReturnDataSet (Where);
 
@@ -194,7 +194,7 @@ namespace SettingLogic
         {
             int Result = 0;
             string Sql = "";
-            Sql = BaseOp.ReturnSaveSql (Arg_Set.Tables[1], "User_whs", "TableId");
+            Sql = BaseOp.ReturnSaveSql (Arg_Set.Tables[0], "User_whs", "TableId");
             if (Sql.Length > 0)
             {
                 Result = BaseOp.ExcSql(Sql);
@@ -421,7 +421,7 @@ namespace SettingLogic
         /// <param name="arg_neworgid">要复制的机构标识</param>
         public void SaveAs(int arg_neworgid)
         {
-            BaseOp.ExcSql("Call SaveNoRule(" + BaseOp.Orgid.ToString() + "," + arg_neworgid.ToString());
+            BaseOp.ExcSql("Call SaveNoRule(" + BaseOp.Orgid.ToString() + "," + arg_neworgid.ToString() + ")");
         }
     }
 }

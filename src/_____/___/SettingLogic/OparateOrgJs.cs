@@ -7,7 +7,7 @@ namespace SettingLogic
        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable RetrieveList(string arg_where)
         {
-            string strSql = "select RegComputeID, RegCompute,state,orgcs.orgno,orgcs.orgname " +
+            string strSql = "select RegComputeID, RegCompute,RegCompute.state,orgcs.orgno,orgcs.orgname " +
                 "from RegCompute left join orgcs on RegCompute.orgid=orgcs.orgid where 1=1 " + arg_where + " order by RegComputeID";
             return BaseClient.BaseOp.ReturnDataTable(strSql);
 

@@ -40,7 +40,7 @@ namespace SettingLogic
            row["userroleid"] = tableid;
            row["state"] = "A";
            row["passwd"] = "A";
-           row["delbill"] = "A";
+           row["delbill"] = 0;
            row["cuserid"] = "A";
            row["muserid"] = "A";
            row["orgid"] = BaseOp.Orgid;
@@ -54,9 +54,9 @@ namespace SettingLogic
        {
            string strSql = "select * from  usr where delbill=0 and userroleid=" + arg_userroleid.ToString();
            strSql = strSql + ";select * from  usritem where  userroleid=" + arg_userroleid.ToString() + " order by 1";
-           strSql = strSql + ";select * from  Usrcs where  userroleid=" + arg_userroleid.ToString() + " order by 1";
            strSql = strSql + ";select * from  UsrReport where  userroleid=" + arg_userroleid.ToString() + " order by 1";
            strSql = strSql + ";select * from  UsrCom where  userroleid=" + arg_userroleid.ToString() + " order by 1";
+           strSql = strSql + ";select * from  Usrcs where  userroleid=" + arg_userroleid.ToString() + " order by 1";
            return BaseClient.BaseOp.ReturnDataSet(strSql);
 
        }
