@@ -38,6 +38,27 @@ namespace SettingLogic
 
             int intret = 0;
 
+            string strsql = "";
+
+            foreach (DataRow row in Arg_Set.Tables[0].Rows)
+            {
+                if (row.RowState == DataRowState.Modified)
+                {
+                    strsql = strsql + "update billtranshelper set isused = " + row["isused"] + " where kindcode = '" + row["kindcode"].ToString().Replace("'", "''") + "' and colcode = '" + row["colcode"].ToString().Replace("'", "''") + "';";
+                }
+            }
+
+            if (strsql.Length > 0)
+            {
+                intret = BaseOp.ExcSql(strsql);
+
+                if (intret > 0)
+                {
+                    Arg_Set.AcceptChanges();
+                    BaseOp.OpenSaved();
+                }
+            }
+
             return intret;
 
         }
