@@ -226,7 +226,7 @@ namespace SettingLogic.Tests
             Assert.Equal(2, op.DelBill(id));
             Assert.Equal(2, op.RetrieveList(" and ExportId = " + id).Rows[0]["Isused"]);
             Assert.Equal(2, op.Setdef("T", orgid, orgid));
-            Assert.Equal("1", BaseOp.ReturnValu("select sum(Isdef) from groups where csid = " + orgid + " and groupid = " + orgid));
+            Assert.Equal("1", BaseOp.ReturnValu("select Isdef from groups where groupid = " + orgid));
         }
 
         [Fact]
