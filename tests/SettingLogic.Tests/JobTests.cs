@@ -170,7 +170,7 @@ namespace SettingLogic.Tests
         [Fact]
         public void ImportBills()
         {
-            Session.Login();
+            int orgid = Session.Login();
             OparateImport op = new OparateImport();
             DataSet ds = op.AddRow();
             long id = (long)ds.Tables[0].Rows[0]["ImportID"];
@@ -180,8 +180,12 @@ namespace SettingLogic.Tests
             DataSet bill = op.RetrieveRow(id);
             Assert.Equal(2, bill.Tables.Count);
             Assert.Equal("Line", Assert.Single(bill.Tables[1].Rows.Cast<DataRow>())["ffullname"]);
-            Assert.True(op.Setdef("T", 0, id) > 0);
+            long other = BaseOp.GetTableId("Import");
+            BaseOp.ExcSql("insert into Import (ImportID, forgid, imptype, settlemodetype) values (" + other + ", " + orgid + ", 'T', 1)");
+            BaseOp.ExcSql("update Import set forgid = " + orgid + " where ImportID = " + id);
+            Assert.True(op.Setdef("T", orgid, id) > 0);
             Assert.Equal(1, op.RetrieveRow(id).Tables[0].Rows[0]["settlemodetype"]);
+            Assert.Equal("0", BaseOp.ReturnValu("select settlemodetype from Import where ImportID = " + other));
             Assert.Equal(2, op.DelBill(id));
             bill = op.RetrieveRow(id);
             Assert.Empty(bill.Tables[0].Rows);

@@ -95,7 +95,7 @@ namespace SettingLogic
         {
             int l_num;
             string ls_SQL;
-            ls_SQL = " update Import set settlemodetype = 0 where forgid <> " + arg_csid + " and deltag = 0 and imptype = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
+            ls_SQL = " update Import set settlemodetype = 0 where forgid = " + arg_csid + " and deltag = 0 and imptype = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
             l_num = BaseOp.ExcSql(ls_SQL);
             return l_num;
         }
@@ -104,7 +104,7 @@ namespace SettingLogic
         {
             int l_num;
             string ls_SQL;
-            ls_SQL = " update Import set settlemodetype = 0 where forgid <> " + arg_csid + " and deltag = 0 and imptype = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
+            ls_SQL = " update Import set settlemodetype = 0 where forgid = " + arg_csid + " and deltag = 0 and imptype = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
             ls_SQL = ls_SQL + " update Import set settlemodetype = 1 where ImportID = " + arg_importid;
             l_num = BaseOp.ExcSql(ls_SQL);
             return l_num;
