@@ -136,7 +136,7 @@ namespace SettingLogic
         /// <returns>返回检索结果</returns>
         public System.Data.DataTable RetrieveList()
         {
-            string Sql = "Select * From OperatorMerge Where Orgid = " + BaseOp.Userid.ToString() + " Order By SortNumber";
+            string Sql = "Select * From OperatorMerge Where Orgid = " + BaseOp.Orgid.ToString() + " Order By SortNumber";
             return BaseOp.ReturnDataTable (Sql);
         }
 

@@ -265,11 +265,11 @@ namespace SettingLogic.Tests
         [Fact]
         public void OperatorMerge()
         {
-            BaseOp.Userid = Session.Login();
+            int orgid = Session.Login();
             OparateMerge op = new OparateMerge();
             DataTable table = op.RetrieveList();
-            table.Rows.Add(BaseOp.GetTableId("OperatorMerge"), BaseOp.Userid, 2);
-            table.Rows.Add(BaseOp.GetTableId("OperatorMerge"), BaseOp.Userid, 1);
+            table.Rows.Add(BaseOp.GetTableId("OperatorMerge"), orgid, 2);
+            table.Rows.Add(BaseOp.GetTableId("OperatorMerge"), orgid, 1);
             Assert.Equal(2, op.SaveData(table));
             Assert.Equal(new[] { 1, 2 }, op.RetrieveList().Rows.Cast<DataRow>().Select(r => (int)r["SortNumber"]));
         }
