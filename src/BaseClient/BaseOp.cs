@@ -165,6 +165,8 @@ namespace BaseClient
         {
             if (arg_value == DBNull.Value) return "NULL";
             if (arg_value is string) return "'" + ((string)arg_value).Replace("'", "''") + "'";
+            if (arg_value is bool) return (bool)arg_value ? "1" : "0";
+            if (arg_value is Guid) return "'" + arg_value + "'";
             if (arg_value is DateTime) return "'" + ((DateTime)arg_value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             return Convert.ToString(arg_value, CultureInfo.InvariantCulture);
         }

@@ -29,6 +29,12 @@ namespace SettingLogic.Tests
             read.Rows[0].Delete();
             Assert.Equal(1, BaseOp.PublicSaveData(read, "NoRule", "TableId"));
             Assert.Equal("0", BaseOp.ReturnValu("select count(*) from NoRule where TableId = " + id));
+
+            DataTable flags = new DataTable();
+            flags.Columns.Add("isused", typeof(bool));
+            flags.Columns.Add("guid", typeof(System.Guid));
+            flags.Rows.Add(true, System.Guid.Empty);
+            Assert.Equal("insert into t (isused, guid) values (1, '00000000-0000-0000-0000-000000000000');", BaseOp.ReturnSaveSql(flags, "t", "guid"));
         }
 
         [Fact]
