@@ -8,34 +8,38 @@ namespace BaseClient
     public static class PublicClass
     {
         /// <summary>
-        /// 用密钥加密文本，返回Base64文本
+        /// 用密钥加密文本（AES-GCM，每次随机 nonce），返回Base64文本：nonce(12) + tag(16) + 密文
         /// </summary>
         public static string Encrypt(string text, string key)
         {
-            using (Aes aes = CreateAes(key))
+            byte[] plain = Encoding.UTF8.GetBytes(text);
+            byte[] data = new byte[28 + plain.Length];
+            RandomNumberGenerator.Fill(data.AsSpan(0, 12));
+            using (AesGcm aes = CreateAes(key))
             {
-                return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV));
+                aes.Encrypt(data.AsSpan(0, 12), plain, data.AsSpan(28), data.AsSpan(12, 16));
             }
+            return Convert.ToBase64String(data);
         }
 
         /// <summary>
-        /// 解密 Encrypt 加密的文本，空串返回空串
+        /// 解密 Encrypt 加密的文本，空串返回空串；文本被改动时抛出 CryptographicException
         /// </summary>
         public static string Decrypt(string text, string key)
         {
             if (string.IsNullOrEmpty(text)) return "";
-            using (Aes aes = CreateAes(key))
+            byte[] data = Convert.FromBase64String(text);
+            byte[] plain = new byte[data.Length - 28];
+            using (AesGcm aes = CreateAes(key))
             {
-                return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(text), aes.IV));
+                aes.Decrypt(data.AsSpan(0, 12), data.AsSpan(28), data.AsSpan(12, 16), plain);
             }
+            return Encoding.UTF8.GetString(plain);
         }
 
-        private static Aes CreateAes(string key)
+        private static AesGcm CreateAes(string key)
         {
-            Aes aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
-            aes.IV = MD5.HashData(Encoding.UTF8.GetBytes(key));
-            return aes;
+            return new AesGcm(SHA256.HashData(Encoding.UTF8.GetBytes(key)), 16);
         }
 
         /// <summary>

@@ -61,6 +61,10 @@ namespace SettingLogic.Tests
             Assert.NotEqual("邮箱密码 pass", secret);
             Assert.Equal("邮箱密码 pass", PublicClass.Decrypt(secret, "EMAIL_PASSWORD_KEY"));
             Assert.Equal("", PublicClass.Decrypt("", "EMAIL_PASSWORD_KEY"));
+            Assert.NotEqual(secret, PublicClass.Encrypt("邮箱密码 pass", "EMAIL_PASSWORD_KEY"));
+            byte[] changed = System.Convert.FromBase64String(secret);
+            changed[0] ^= 1;
+            Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() => PublicClass.Decrypt(System.Convert.ToBase64String(changed), "EMAIL_PASSWORD_KEY"));
         }
     }
 }
