@@ -163,7 +163,7 @@ namespace SettingLogic.Tests
             Assert.Equal(1, op.SaveData(table, "p@ss'word", id));
             string stored = BaseOp.ReturnValu("select EmailPwd from dmSetEmail where SetEmailId = " + id);
             Assert.NotEqual("", stored);
-            Assert.NotEqual("p@ss'word", stored);
+            Assert.Equal("p@ss'word", PublicClass.Decrypt(stored, "test key"));
             Assert.Equal("p@ss'word", op.RetrieveRow().Rows[0]["EmailPwd"]);
         }
 

@@ -38,7 +38,7 @@ namespace SettingLogic
 
                 string strPwd = rs.Rows[0]["EmailPwd"].ToString();
 
-                rs.Rows[0]["EmailPwd"] = PublicClass.Decrypt(strPwd, "EMAIL_PASSWORD_KEY");
+                rs.Rows[0]["EmailPwd"] = PublicClass.Decrypt(strPwd, Properties.Settings.Default.EmailPasswordKey);
             }
 
             return rs;
@@ -65,7 +65,7 @@ namespace SettingLogic
                     if (intret > 0)
                     {
                         arg_table.AcceptChanges();
-                        string strupdate = "update dmSetEmail set EmailPwd= '" + SqlText(PublicClass.Encrypt(arg_emailpwd, "EMAIL_PASSWORD_KEY")) + "' where SetEmailId=" + arg_Setemailid.ToString();
+                        string strupdate = "update dmSetEmail set EmailPwd= '" + SqlText(PublicClass.Encrypt(arg_emailpwd, Properties.Settings.Default.EmailPasswordKey)) + "' where SetEmailId=" + arg_Setemailid.ToString();
                         BaseOp.ExcSql(strupdate);
 
                         BaseOp.OpenSaved();

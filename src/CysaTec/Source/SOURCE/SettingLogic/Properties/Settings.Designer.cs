@@ -12,5 +12,13 @@ namespace SettingLogic.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string EmailPasswordKey {
+            get {
+                return ((string)(this["EmailPasswordKey"]));
+            }
+        }
     }
 }
