@@ -4,7 +4,6 @@ namespace SettingLogic
 {
    public class OparateOrg
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string  CreateWhere(string arg_where)
         {
             string lstrSql = "";
@@ -21,12 +20,10 @@ namespace SettingLogic
             return arg_where + lstrSql;
 
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IfExist(string Arg_No)
         {
             return int.Parse(BaseClient.BaseOp.ReturnValu("select count(*) from orgcs where orgno='" + (Arg_No ?? "").Replace("'", "''") + "'"));
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet InsertRow()
         {
             long tableid = 0;
@@ -40,13 +37,11 @@ namespace SettingLogic
             return lDs;
         }
        
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable RetrieveList()
         {
             string strSql = "select * from orgcs where 1=1" + CreateWhere("");
             return BaseClient.BaseOp.ReturnDataTable(strSql);
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet RetrieveRow(long Arg_TableId)
         {
             string strQLSql = "select * from orgcs where orgid=" + Arg_TableId.ToString(); ;
@@ -56,7 +51,6 @@ namespace SettingLogic
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int SaveData(DataSet Arg_Set)
         {
           

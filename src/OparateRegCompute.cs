@@ -4,7 +4,6 @@ namespace SettingLogic
 {
    public class OparateRegCompute
     {
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable RetrieveList(string arg_where)
         {
             string strSql = "select RegComputeID, RegCompute,RegCompute.state,orgcs.orgno,orgcs.orgname " +
@@ -12,7 +11,6 @@ namespace SettingLogic
             return BaseClient.BaseOp.ReturnDataTable(strSql);
 
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int SaveData(long arg_RegComputeD,string arg_vailid)
         {
             string strSql = "update RegCompute set state='"+(arg_vailid ?? "").Replace("'", "''")+"' where  RegComputeID = "+arg_RegComputeD  ;

@@ -4,13 +4,11 @@ namespace SettingLogic
 {
    public class OparateUserCs
     {
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public int IsExist(long arg_useid)
        {
            string strSql = "select count(*) from usr where userid=" + arg_useid + " and delbill=0";
            return int.Parse(BaseClient.BaseOp.ReturnValu(strSql));
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public DataTable RetrieveList(string arg_where)
        {
            string strSql = "";
@@ -24,7 +22,6 @@ namespace SettingLogic
            }
            return BaseOp.ReturnDataTable(strSql);
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public DataSet AddRow()
        {
            long tableid = 0;
@@ -49,7 +46,6 @@ namespace SettingLogic
            lDs.Tables[0].Rows.Add(row);
            return lDs;
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public DataSet Retrieve(long arg_userroleid)
        {
            string strSql = "select * from  usr where delbill=0 and userroleid=" + arg_userroleid.ToString();
@@ -60,7 +56,6 @@ namespace SettingLogic
            return BaseClient.BaseOp.ReturnDataSet(strSql);
 
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public int DelBill(long arg_userroleid)
        {
 
@@ -75,7 +70,6 @@ namespace SettingLogic
 
        }
 
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public int SaveData(DataSet Arg_Set)
        {
            int liReturn = 0;
@@ -97,7 +91,6 @@ namespace SettingLogic
 
            return liReturn;
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public void SetInPdItem(DataRow Arg_FromRow, DataRow Arg_ToRow)
        {
 
@@ -108,7 +101,6 @@ namespace SettingLogic
            Arg_ToRow["state"] = "A";
 
        }
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
        public int AddInCs(DataTable Arg_Table, DataRow Arg_Currentrow, int Arg_index, DataRow[] Arg_SelectRow)
        {
            int liReturn = 0;
