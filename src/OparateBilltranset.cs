@@ -22,11 +22,7 @@ namespace SettingLogic
 
             strsql = strsql + " order by isalterabl desc,billtranshelper.kindcode asc";
 
-            DataSet returnset = new DataSet();
-
-            returnset = BaseOp.ReturnDataSet(strsql);
-
-            return returnset;
+            return BaseOp.ReturnDataSet(strsql);
         }
         #endregion
 

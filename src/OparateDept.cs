@@ -62,9 +62,7 @@ namespace SettingLogic
 
             string strsql;
             strsql = "select * from dmbaseset Where DmbaseId = " + Arg_TableId.ToString();
-            DataSet returnset = new DataSet();
-            returnset = BaseOp.ReturnDataSet(strsql);
-            return returnset;
+            return BaseOp.ReturnDataSet(strsql);
         }
         #endregion
 

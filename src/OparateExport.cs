@@ -147,11 +147,7 @@ namespace SettingLogic
                 " on senderrow.ExportId =senderdetail.Exportid " +
                 " Where senderrow.ExportId = " + Arg_exportID.ToString() + ";";
 
-            DataSet returnset = new DataSet();
-
-            returnset = BaseOp.ReturnDataSet(strsql);
-
-            return returnset;
+            return BaseOp.ReturnDataSet(strsql);
         }
         #endregion
 

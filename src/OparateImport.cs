@@ -77,9 +77,7 @@ namespace SettingLogic
             ls_SQL += "select * from Importdetail where ImportID = ";
             ls_SQL += Arg_ImportID + " order by Importdetail.ImportDetailID";
 
-            DataSet ls_Ds = new DataSet();
-            ls_Ds = BaseOp.ReturnDataSet(ls_SQL);
-            return ls_Ds;
+            return BaseOp.ReturnDataSet(ls_SQL);
         }
         public int DelBill(Int64 arg_ImportID)
         {

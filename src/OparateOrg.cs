@@ -45,9 +45,7 @@ namespace SettingLogic
         public DataSet RetrieveRow(long Arg_TableId)
         {
             string strQLSql = "select * from orgcs where orgid=" + Arg_TableId.ToString(); ;
-            DataSet lDs =new DataSet();
-            lDs=BaseClient.BaseOp.ReturnDataSet(strQLSql);
-            return lDs;
+            return BaseClient.BaseOp.ReturnDataSet(strQLSql);
         }
 
 

@@ -94,10 +94,7 @@ namespace SettingLogic
             string ls_SQL;
             ls_SQL = "select *,deltag deldefloat from Person where personid =" + Arg_TableId;
 
-            DataSet ls_Ds = new DataSet();
-            ls_Ds = BaseOp.ReturnDataSet(ls_SQL);
-
-            return ls_Ds;
+            return BaseOp.ReturnDataSet(ls_SQL);
         }
 
         //删除用户

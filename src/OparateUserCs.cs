@@ -25,13 +25,12 @@ namespace SettingLogic
        public DataSet AddRow()
        {
            long tableid = 0;
-           DataSet lDs =new DataSet();
            string strSql = "select * from usr where 1=2;";
            strSql += "select * from usritem where 1=2;";
            strSql += "select * from UsrReport  where 1=2;";
            strSql += "select *  from UsrCom where 1=2;";
            strSql += "select   * from Usrcs where 1=2;";
-           lDs = BaseClient.BaseOp.ReturnDataSet(strSql);
+           DataSet lDs = BaseClient.BaseOp.ReturnDataSet(strSql);
            DataRow row = lDs.Tables[0].NewRow();
            tableid = BaseClient.BaseOp.GetTableId("usr");
            row["userroleid"] = tableid;

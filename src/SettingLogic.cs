@@ -74,9 +74,7 @@ namespace SettingLogic
         public System.Data.DataSet RetrieveRow(long Arg_TableId)
         {
             string Sql = "Select * From UserProfile Where TableId = " + Arg_TableId.ToString();
-            System.Data.DataSet Row_Set = new System.Data.DataSet ();
-            Row_Set = BaseOp.ReturnDataSet (Sql);
-            return Row_Set;
+            return BaseOp.ReturnDataSet (Sql);
         }
         
         /// <summary>
@@ -289,9 +287,7 @@ namespace SettingLogic
         public System.Data.DataSet RetrieveRow(long Arg_TableId)
         {
             string Sql = "Select * From ReportXml Where TableId = " + Arg_TableId.ToString();
-            System.Data.DataSet Row_Set = new System.Data.DataSet ();
-            Row_Set = BaseOp.ReturnDataSet (Sql);
-            return Row_Set;
+            return BaseOp.ReturnDataSet (Sql);
         }
         
         /// <summary>
@@ -371,9 +367,7 @@ namespace SettingLogic
         public System.Data.DataSet RetrieveRow(long Arg_TableId)
         {
             string Sql = "Select * From NoRule Where TableId = " + Arg_TableId.ToString();
-            System.Data.DataSet Row_Set = new System.Data.DataSet ();
-            Row_Set = BaseOp.ReturnDataSet (Sql);
-            return Row_Set;
+            return BaseOp.ReturnDataSet (Sql);
         }
         
         /// <summary>
