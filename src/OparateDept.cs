@@ -88,9 +88,9 @@ namespace SettingLogic
                         if (BaseClient.PublicClass.IsModifyData(Arg_Set.Tables[0].Rows[0], "dmbaseset"))
                         {
 
-                            int myRDocId = int.Parse(Arg_Set.Tables[0].Rows[0]["DmbaseId"].ToString());
+                            int intDeptId = int.Parse(Arg_Set.Tables[0].Rows[0]["DmbaseId"].ToString());
 
-                            SysnDeptName(myRDocId);
+                            SysnDeptName(intDeptId);
                         }
                         Arg_Set.AcceptChanges();
                         BaseOp.OpenSaved();

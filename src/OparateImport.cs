@@ -111,15 +111,15 @@ namespace SettingLogic
         public int SaveData(DataSet Arg_Set)
         {
             string ls_SQL = "";
-            int l_Error = 0;
+            int l_num = 0;
             ls_SQL = BaseOp.ReturnSaveSql(Arg_Set.Tables[0], "Import", "ImportID");
             ls_SQL += BaseOp.ReturnSaveSql(Arg_Set.Tables[1], "Importdetail", "ImportDetailID");
             if (ls_SQL.Length > 0)
             {
                 try
                 {
-                    l_Error = BaseOp.ExcSql(ls_SQL);
-                    if (l_Error > 0)
+                    l_num = BaseOp.ExcSql(ls_SQL);
+                    if (l_num > 0)
                     {
                         Arg_Set.AcceptChanges();
                         BaseOp.OpenSaved();
@@ -129,10 +129,10 @@ namespace SettingLogic
                 }
                 catch (Exception)
                 {
-                    l_Error = -1;
+                    l_num = -1;
                 }
             }
-            return l_Error;
+            return l_num;
         }
     }
 }

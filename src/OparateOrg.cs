@@ -44,8 +44,8 @@ namespace SettingLogic
         }
         public DataSet RetrieveRow(long Arg_TableId)
         {
-            string strQLSql = "select * from orgcs where orgid=" + Arg_TableId.ToString(); ;
-            return BaseClient.BaseOp.ReturnDataSet(strQLSql);
+            string strSql = "select * from orgcs where orgid=" + Arg_TableId.ToString();
+            return BaseClient.BaseOp.ReturnDataSet(strSql);
         }
 
 

@@ -11,11 +11,10 @@ namespace SettingLogic
             return BaseClient.BaseOp.ReturnDataTable(strSql);
 
         }
-        public int SaveData(long arg_RegComputeD,string arg_vailid)
+        public int SaveData(long arg_RegComputeID,string arg_state)
         {
-            string strSql = "update RegCompute set state='"+(arg_vailid ?? "").Replace("'", "''")+"' where  RegComputeID = "+arg_RegComputeD  ;
-            int loretu = BaseClient.BaseOp.ExcSql(strSql);
-            return loretu;
+            string strSql = "update RegCompute set state='"+(arg_state ?? "").Replace("'", "''")+"' where  RegComputeID = "+arg_RegComputeID  ;
+            return BaseClient.BaseOp.ExcSql(strSql);
         }
     }
 }

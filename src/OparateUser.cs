@@ -110,7 +110,7 @@ namespace SettingLogic
         public int SaveData(DataSet Arg_Set)
         {
             string ls_SQL = "";
-            int l_Error = 0;
+            int l_num = 0;
 
             ls_SQL = BaseOp.ReturnSaveSql(Arg_Set.Tables[0], "Person", "personid");
 
@@ -118,8 +118,8 @@ namespace SettingLogic
             {
                 try
                 {
-                    l_Error = BaseOp.ExcSql(ls_SQL);
-                    if (l_Error > 0)
+                    l_num = BaseOp.ExcSql(ls_SQL);
+                    if (l_num > 0)
                     {
                         Arg_Set.AcceptChanges();
                         BaseOp.OpenSaved();
@@ -127,10 +127,10 @@ namespace SettingLogic
                 }
                 catch (Exception)
                 {
-                    l_Error = -1;
+                    l_num = -1;
                 }
             }
-            return l_Error;
+            return l_num;
         }
 
         //修改密码

@@ -4,9 +4,9 @@ namespace SettingLogic
 {
    public class OparateUserCs
     {
-       public int IsExist(long arg_useid)
+       public int IsExist(long arg_userid)
        {
-           string strSql = "select count(*) from usr where userid=" + arg_useid + " and delbill=0";
+           string strSql = "select count(*) from usr where userid=" + arg_userid + " and delbill=0";
            return int.Parse(BaseClient.BaseOp.ReturnValu(strSql));
        }
        public DataTable RetrieveList(string arg_where)

@@ -42,12 +42,10 @@ namespace SettingLogic
         /// <returns>返回一个空白主数据集</returns>
         public System.Data.DataSet InsertRow()
         {
-            long Virtua_Id = 0;
             string Sql = "Select * From UserProfile Where 0 = 1 ";
             System.Data.DataSet Row_Set = BaseOp.ReturnDataSet (Sql);
             System.Data.DataRow Row_data = Row_Set.Tables[0].NewRow ();
-            Virtua_Id = BaseOp.GetTableId ("UserProfile");
-            Row_data["TableId"] = Virtua_Id;
+            Row_data["TableId"] = BaseOp.GetTableId ("UserProfile");
             Row_data["Dept"] = BaseOp.Orgid;
             Row_data["Bill"] = 0;
             Row_data["Used"] = "1";
@@ -62,8 +60,8 @@ namespace SettingLogic
         /// <returns>返回查询后的数据集</returns>
         public System.Data.DataTable RetrieveList(string arg_where)
         {
-            string where = "Select * From UserProfile Where Bill = 0 " + arg_where + " And Dept = " + BaseOp.Orgid.ToString();
-            return BaseOp.ReturnDataTable(where);
+            string Sql = "Select * From UserProfile Where Bill = 0 " + arg_where + " And Dept = " + BaseOp.Orgid.ToString();
+            return BaseOp.ReturnDataTable(Sql);
         }
 
         /// <summary>
@@ -83,8 +81,8 @@ namespace SettingLogic
         /// <param name="arg_Userid">用户标识</param>
         public void  DelUser(long arg_Userid)
         {
-            string SqlAdvice = "Delete From UserProfile Where TableId = " + arg_Userid.ToString();
-            BaseOp.ExcSql(SqlAdvice);
+            string Sql = "Delete From UserProfile Where TableId = " + arg_Userid.ToString();
+            BaseOp.ExcSql(Sql);
         }
         
         /// <summary>
@@ -177,9 +175,9 @@ namespace SettingLogic
         /// <returns>返回检索结果</returns>
         public System.Data.DataSet RetrieveList()
         {
-            string Where = "Select TableId,Cust_Code,Storage_No From User_whs ";
-            Where += ("Where UserSecret = \'\'");
-            return BaseOp.ReturnDataSet (Where);
+            string Sql = "Select TableId,Cust_Code,Storage_No From User_whs ";
+            Sql += "Where UserSecret = \'\'";
+            return BaseOp.ReturnDataSet (Sql);
 
         }
         
@@ -216,8 +214,7 @@ namespace SettingLogic
         public System.Data.DataSet ReturnSystemCode()
         {
             string Sql = "Select * From Syspara_c";
-            System.Data.DataSet Vir_Set = BaseOp.ReturnDataSet (Sql);
-            return Vir_Set;
+            return BaseOp.ReturnDataSet (Sql);
         }
         
         /// <summary>
@@ -257,12 +254,10 @@ namespace SettingLogic
         /// <returns>返回数据集</returns>
         public System.Data.DataSet InsertRow()
         {
-            long Virtua_Id = 0;
             string Sql = "Select * From ReportXml Where 0 = 1 ";
             System.Data.DataSet Row_Set = BaseOp.ReturnDataSet (Sql);
             System.Data.DataRow Row_data = Row_Set.Tables[0].NewRow ();
-            Virtua_Id = BaseOp.GetTableId ("ReportXml");
-            Row_data["TableId"] = Virtua_Id;
+            Row_data["TableId"] = BaseOp.GetTableId ("ReportXml");
             Row_data["Bill"] = 1;
             Row_Set.Tables[0].Rows.Add (Row_data);
             return Row_Set;
@@ -355,8 +350,8 @@ namespace SettingLogic
         /// <returns>返回列表编码规则集</returns>
         public System.Data.DataTable RetrieveList()
         {
-            string Where = "Select * From NoRule Where Orgid = " + BaseOp.Orgid.ToString() + " And Bill = 0";
-            return BaseOp.ReturnDataTable (Where);
+            string Sql = "Select * From NoRule Where Orgid = " + BaseOp.Orgid.ToString() + " And Bill = 0";
+            return BaseOp.ReturnDataTable (Sql);
         }
         
         /// <summary>
